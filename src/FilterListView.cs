@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Collections;
 using System.Windows.Forms;
-using FenraNo.Win32;
 
 namespace FenraNo
 {
@@ -28,6 +27,18 @@ namespace FenraNo
 		protected System.Windows.Forms.MenuItem sortMenuItem;
 		protected System.EventHandler menuItemCustomFilterHandler;
 		protected System.EventHandler menuItemSortHandler;
+
+		public FilterListView() : base() {
+			customFilters = new Hashtable();
+			menuItemCustomFilterHandler = new EventHandler(this.LocalFilterFunc);
+			menuItemSortHandler = new EventHandler(this.LocalColumnSortFunc);
+			headerMenu = new ContextMenu();
+			customFilterMenuItem = headerMenu.MenuItems.Add("Custom Filter...", menuItemCustomFilterHandler);
+			sortMenuItem = headerMenu.MenuItems.Add("Sort", menuItemSortHandler);
+
+			this.HeaderMenuEvent += new HeaderMenuEventHandler(this.OnHeaderMenuEvent);
+			this.ColumnClick += new ColumnClickEventHandler(this.OnHeaderClick);
+		}
 		
 		/// <summary>
 		/// Add a column to the ListView and insert a custom filter
@@ -39,8 +50,7 @@ namespace FenraNo
 		public void AddColumnHeader(ToggleColumnHeader newHeader, EventHandler customFilterHandler) {
 			// If there is no custom filter collection instantiate one
 			if (customFilters == null) {
-				// Created lazily, so the header menu handlers must cope with a null table before
-				// the first column is added here.
+				// The constructor creates it, so only a table cleared since is made again here.
 				customFilters = new Hashtable();
 			}
 			

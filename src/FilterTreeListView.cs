@@ -27,14 +27,26 @@ namespace FenraNo
 		protected EventHandler menuItemCustomFilterHandler;
 		protected EventHandler menuItemSortHandler;
 
+		public FilterTreeListView() : base()
+		{
+			customFilters = new Hashtable();
+			menuItemCustomFilterHandler = new EventHandler(this.LocalFilterFunc);
+			menuItemSortHandler = new EventHandler(this.LocalColumnSortFunc);
+			headerMenu = new ContextMenu();
+			customFilterMenuItem = headerMenu.MenuItems.Add("Custom Filter...", menuItemCustomFilterHandler);
+			sortMenuItem = headerMenu.MenuItems.Add("Sort", menuItemSortHandler);
+
+			this.HeaderMenuEvent += new HeaderMenuEventHandler(this.OnHeaderMenuEvent);
+			this.ColumnClick += new ColumnClickEventHandler(this.OnHeaderClick);
+		}
+
 		/// <summary>
 		/// Adds a toggle header as a column and registers its filter handler
 		/// </summary>
 		/// <param name="newHeader"></param>
 		public void AddColumnHeader(ToggleColumnHeader newHeader, EventHandler customFilterHandler)
 		{
-			// The table is created on first use, so a view with no columns added through here has
-			// a null table and the menu and filter lookups would throw.
+			// The constructor creates the table, so only one cleared since is made again here.
 			if (customFilters == null)
 				customFilters = new Hashtable();
 			// Hashtable.Add throws if the same header is registered twice; a null handler is

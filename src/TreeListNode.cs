@@ -5,22 +5,6 @@ using System.Windows.Forms;
 
 namespace FenraNo
 {
-	public delegate ParentChildList GetParentNodeDelegate(TreeListNode node);
-	public delegate ParentChildList GetFirstChildDelegate(TreeListNode node);
-	public delegate ParentChildList GetLastChildDelegate(TreeListNode node);
-	public delegate ParentChildList GetNextChildDelegate(TreeListNode node, TreeListNode currChild);
-	public delegate ParentChildList GetPrevChildDelegate(TreeListNode node, TreeListNode currChild);
-	public delegate ParentChildList GetNextSiblingDelegate(TreeListNode node);
-	public delegate ParentChildList GetPrevSiblingDelegate(TreeListNode node);
-	public delegate TreeListNode GetChildNodeAtDelegate(TreeListNode node, uint index);
-	public delegate void SetIsExpandedDelegate(TreeListNode node, bool expanded);
-	public delegate void SetIsSelectedDelegate(TreeListNode node, bool selected);
-	public delegate void SetIsFocusedDelegate(TreeListNode node, bool focused);
-	public delegate int GetRowNumberDelegate(TreeListNode node, bool visibleOnly);
-	public delegate int GetNodeIndexDelegate(TreeListNode parentNode, TreeListNode childNode);
-	public delegate int GetChildNodeCountDelegate(TreeListNode parentNode);
-	public delegate int GetVisibleNodeCountDelegate(TreeListNode parentNode);
-
 	public class TreeListNode : ParentChildList
 	{
 		// Prototypes
@@ -60,6 +44,14 @@ namespace FenraNo
 		protected string text = "";
 		protected FenraNo.TreeListNode currChild;
 		protected string fullPath = "";
+
+		public TreeListNode()
+		{
+			this.foreColor = SystemColors.WindowText;
+			this.backColor = SystemColors.Window;
+			this.subItems = new FenraNo.ContainerListViewSubItemCollection();
+			this.subItems.ItemsChanged += new ItemsChangedEventHandler(this.OnSubItemsChanged);
+		}
 
 		// Get/Sets
 		public bool IsExpanded 
@@ -613,7 +605,7 @@ namespace FenraNo
 		protected void OnSubItemsChanged(object sender, ItemsChangedEventArgs e) 
 		{
 			// Wire up the MouseDown
-			FenraNo.ContainerListViewSubItem si = ((FenraNo.ContainerListViewSubItem) this.subItems[ItemsChangedEventArgs.IndexChanged]);
+			FenraNo.ContainerListViewSubItem si = ((FenraNo.ContainerListViewSubItem) this.subItems[e.IndexChanged]);
 			// Each added sub-item's MouseDown is routed through this node.
 			si.MouseDown += new MouseEventHandler(this.OnSubItemMouseDown);
 		}

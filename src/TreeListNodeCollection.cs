@@ -40,13 +40,13 @@ namespace FenraNo
 		{
 			get 
 			{ 
-				return null;
+				return List[index] as TreeListNode;
 			}
 		}
 
 		public int IndexOf(TreeListNode item) 
 		{
-			return 0;
+			return List.IndexOf(item);
 		}
 
 		protected void OnMouseDown(object sender, MouseEventArgs e) 

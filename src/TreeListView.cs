@@ -46,6 +46,16 @@ namespace FenraNo
 		protected bool				allCollapsed;
 		protected bool				visualStyle;
 
+		public TreeListView() : base()
+		{
+			pmRects			= new ListDictionary();
+			nodeRowRects	= new ListDictionary();
+			indent			= 16;
+			showLines		= true;
+			showRootLines	= true;
+			showPlusMinus	= true;
+		}
+
 		/// <summary>
 		/// Does nothing until a root node is set.
 		/// </summary>
@@ -238,6 +248,17 @@ namespace FenraNo
 			}
 		}
 
+		/// <summary>
+		/// The rows are the visible nodes under the root.
+		/// </summary>
+		protected override int		RowCount
+		{
+			get
+			{
+				return this.VisibleNodeCount;
+			}
+		}
+
 		public TreeListNode			RootNode
 		{
 			set
@@ -310,7 +331,6 @@ namespace FenraNo
 				{
 					AdjustScrollBars();
 					this.Invalidate();
-					vScrollBar.Show();
 				}
 			}
 			get
@@ -429,6 +449,7 @@ namespace FenraNo
 					{
 						(parents[i] as TreeListNode).Expand();
 					}
+					AdjustScrollBars();
 					rowNum		= currNode.RowNumber(true);
 				}
 				try
@@ -566,6 +587,10 @@ namespace FenraNo
 					firstSelectedNode.Selected	= true;
 					firstSelectedNode.Focused	= true;
 				}
+				if (multiSelectMode == MultiSelectMode.Range)
+				{
+					ShowSelectedItems();
+				}
 
 				MakeSelectedVisible();
 
@@ -639,6 +664,13 @@ namespace FenraNo
 			OnMouseDownBody(e);
 		}
 
+		/// <summary>
+		/// The tree selects its rows through OnMouseDownBody.
+		/// </summary>
+		protected override void OnMouseDownRows(MouseEventArgs e)
+		{
+		}
+
 		protected void OnMouseDownBody(MouseEventArgs e)
 		{
 			if (MouseInRect(e, rowsRect))
@@ -694,21 +726,13 @@ namespace FenraNo
 						{
 							UnselectNodes(virtualParent);
 						}
-						// Range mode marks nothing here. The anchor block below selects the node
-						// only when no anchor exists.
+						// Range mode marks nothing here. ShowSelectedItems below selects the run
+						// from the anchor, which is this node when no anchor exists.
 						currNode					= node;
 						break;
 					}
 					case MultiSelectMode.Selective:
 					{
-						if (this.UnselectAllNodes != null)
-						{
-							this.UnselectAllNodes();
-						}
-						else
-						{
-							UnselectNodes(virtualParent);
-						}
 						// Selective mode toggles the clicked node. Only a newly selected node
 						// becomes current.
 						if (node.Selected == true)
@@ -748,6 +772,10 @@ namespace FenraNo
 						firstSelectedNode.Selected			= true;
 						firstSelectedNode.Focused			= true;
 					}
+				}
+				if (multiSelectMode == MultiSelectMode.Range)
+				{
+					ShowSelectedItems();
 				}
 
 				OnSelectedItemChanged();
@@ -866,6 +894,62 @@ namespace FenraNo
 		} // UnselectNodes.
 
 		/// <summary>
+		/// Moves node to the visible node above it. With no node, or at the top, node stays and
+		/// false comes back.
+		/// </summary>
+		protected bool GetPriorNode(ref TreeListNode node)
+		{
+			if (node == null)
+				return false;
+			TreeListNode	prior	= node.PreviousSibling() as TreeListNode;
+			if (prior != null)
+			{
+				while (prior.IsExpanded && prior.ChildrenCount > 0)
+				{
+					prior		= prior.LastChild() as TreeListNode;
+				}
+			}
+			else
+			{
+				prior			= node.ParentNode() as TreeListNode;
+				if (prior == null || prior.IsRoot)
+					return false;
+			}
+			node		= prior;
+			return true;
+		} // GetPriorNode.
+
+		/// <summary>
+		/// Moves node to the visible node below it; with no node, to the first row. At the bottom
+		/// node stays and false comes back.
+		/// </summary>
+		protected bool GetNextNode(ref TreeListNode node)
+		{
+			TreeListNode	next;
+			if (node == null)
+			{
+				next			= (virtualParent != null) ? virtualParent.FirstChild() as TreeListNode : null;
+			}
+			else if (node.IsExpanded && node.ChildrenCount > 0)
+			{
+				next			= node.FirstChild() as TreeListNode;
+			}
+			else
+			{
+				next			= null;
+				for (TreeListNode n = node; next == null && n != null && n.IsRoot == false; 
+					n = n.ParentNode() as TreeListNode)
+				{
+					next		= n.NextSibling() as TreeListNode;
+				}
+			}
+			if (next == null)
+				return false;
+			node		= next;
+			return true;
+		} // GetNextNode.
+
+		/// <summary>
 		/// Keys and values of a ListDictionary enumerate in the same insertion order, so the two
 		/// enumerators stay paired. Edges are inclusive, so a point on a shared border matches the
 		/// earlier row.
@@ -939,6 +1023,44 @@ namespace FenraNo
 			}
 			return null;
 		}
+
+		/// <summary>
+		/// Draws the visible nodes in display order, from the one at the top visible row down.
+		/// Controls of sub items whose rows are no longer drawn are taken out of the view.
+		/// </summary>
+		protected override void RenderRows(Graphics g, Rectangle r)
+		{
+			pmRects.Clear();
+			nodeRowRects.Clear();
+			rendCount		= 0;
+			ArrayList		placed	= new ArrayList();
+			placed.Add(hScrollBar);
+			placed.Add(vScrollBar);
+
+			TreeListNode	node	= null;
+			int				top		= GetTopVisibleIndex();
+			if (virtualParent != null && columns.Count > 0)
+				virtualParent.GetNodeAt(top + 1, 0, ref node);
+			for (int totalRend = 0; node != null && totalRend <= GetBottomVisibleIndex() - top; )
+			{
+				node.MouseDown		-= new MouseEventHandler(this.OnSubControlMouseDown);
+				node.MouseDown		+= new MouseEventHandler(this.OnSubControlMouseDown);
+				if (this.FilterNodeColumns != null)
+					this.FilterNodeColumns(node);
+				RenderNodeRows(node, g, r, ref totalRend);
+				for (int i = 0; i < node.SubItems.Count; i++)
+					placed.Add(node.SubItems[i].ItemControl);
+				totalRend++;
+				if (GetNextNode(ref node) == false)
+					break;
+			}
+
+			for (int i = this.Controls.Count - 1; i >= 0; i--)
+			{
+				if (placed.Contains(this.Controls[i]) == false)
+					this.Controls.RemoveAt(i);
+			}
+		} // RenderRows.
 
 		/// <summary>
 		/// Draws one row for the node at row totalRend, counted from the top of the client area.
@@ -1341,6 +1463,27 @@ namespace FenraNo
 				} // has children.
 			} // show plusMinus.
 		} // RenderPlusAndMinusLines.
+
+		/// <summary>
+		/// Draws a plus box for a collapsed node or a minus box for an expanded one, and records
+		/// the box for NodePlusClicked.
+		/// </summary>
+		protected void RenderPlus(Graphics g, int x, int y, int w, int h, TreeListNode node)
+		{
+			g.FillRectangle(SystemBrushes.Window, x, y, w, h);
+			g.DrawRectangle(SystemPens.ControlDark, x, y, w, h);
+			g.DrawLine(SystemPens.WindowText, x + 2, y + h / 2, x + w - 2, y + h / 2);
+			if (node.IsExpanded == false)
+			{
+				g.DrawLine(SystemPens.WindowText, x + w / 2, y + 2, x + w / 2, y + h - 2);
+			}
+
+			object			rectKey		= new Rectangle(x, y, w, h);
+			if (pmRects.Contains(rectKey) == false)
+			{
+				pmRects.Add(rectKey, node);
+			}
+		} // RenderPlus.
 
 		/// <summary>
 		/// Column 0 holds the node text, so sub item i is laid out in column i + 1. tempWidth adds
