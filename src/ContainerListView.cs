@@ -345,8 +345,7 @@ namespace FenraNo
 				bar.Maximum = size - 1;
 				bar.LargeChange = Math.Max(1, page);
 				bar.SmallChange = step;
-				if (bar.Value > size - page)
-					bar.Value = Math.Max(0, size - page);
+				ClampToLastPage(bar);
 				bar.Bounds = bounds;
 				bar.Show();
 			}
@@ -626,11 +625,15 @@ namespace FenraNo
 		/// </summary>
 		protected void OnScrollBarValueChanged(object sender, EventArgs e)
 		{
-			ScrollBar bar = (ScrollBar)sender;
+			ClampToLastPage((ScrollBar)sender);
+			this.Invalidate();
+		}
+
+		protected void ClampToLastPage(ScrollBar bar)
+		{
 			int lastPage = Math.Max(0, bar.Maximum - bar.LargeChange + 1);
 			if (bar.Value > lastPage)
 				bar.Value = lastPage;
-			this.Invalidate();
 		}
 
 		protected override void OnResize(EventArgs e)
