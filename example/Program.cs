@@ -64,6 +64,7 @@ namespace FenraNo.Example
 			this.shownItems = this.items;
 			this.listView.Dock = DockStyle.Bottom;
 			this.listView.Height = 200;
+			this.listView.EnsureVisible = true;
 			AddColumns(this.listView.AddColumnHeader, new EventHandler(this.OnListFilter));
 			this.listView.QueryContainerListViewItem = index => this.shownItems[(int)index];
 			this.listView.ItemCount = (uint)this.items.Count;

@@ -190,6 +190,54 @@ namespace FenraNo
 			}
 		}
 
+		public ImageList StateImageList
+		{
+			get
+			{
+				return this.stateImageList;
+			}
+			set
+			{
+				this.stateImageList = value;
+			}
+		}
+
+		public bool HideSelection
+		{
+			get
+			{
+				return this.hideSelection;
+			}
+			set
+			{
+				this.hideSelection = value;
+			}
+		}
+
+		public bool FullHighlightOnHideSelection
+		{
+			get
+			{
+				return this.fullHighlightOnHideSelection;
+			}
+			set
+			{
+				this.fullHighlightOnHideSelection = value;
+			}
+		}
+
+		public Color RowSelectColor
+		{
+			get
+			{
+				return this.rowSelectColor;
+			}
+			set
+			{
+				this.rowSelectColor = value;
+			}
+		}
+
 		/// <summary>
 		/// With multi-select on, Shift picks a range and Ctrl picks single items.
 		/// </summary>
@@ -252,6 +300,8 @@ namespace FenraNo
 				{
 					selectedIndices.Add(value);
 					SetItemState(value, true);
+					if (this.ensureVisible)
+						MakeRowVisible(value);
 				}
 
 				if (SelectedIndexChanged != null)
@@ -384,6 +434,18 @@ namespace FenraNo
 		protected int GetBottomVisibleIndex()
 		{
 			return GetTopVisibleIndex() + (rowsRect.Height + rowHeight - 1) / rowHeight - 1;
+		}
+
+		/// <summary>
+		/// Scrolls the least that brings the whole row into view.
+		/// </summary>
+		protected void MakeRowVisible(int row)
+		{
+			int fullRows = Math.Max(1, rowsRect.Height / rowHeight);
+			if (row < GetTopVisibleIndex())
+				vScrollBar.Value = row * rowHeight;
+			else if (row >= GetTopVisibleIndex() + fullRows)
+				vScrollBar.Value = (row - fullRows + 1) * rowHeight;
 		}
 
 		protected bool MouseInRect(MouseEventArgs e, Rectangle r)

@@ -50,7 +50,7 @@ namespace FenraNo
 		public void AddColumnHeader(ToggleColumnHeader newHeader, EventHandler customFilterHandler) {
 			// If there is no custom filter collection instantiate one
 			if (customFilters == null) {
-				// The constructor creates it, so only a table cleared since is made again here.
+				// The constructor creates it, so this only matters if the field is set to null.
 				customFilters = new Hashtable();
 			}
 			

@@ -46,7 +46,7 @@ namespace FenraNo
 		/// <param name="newHeader"></param>
 		public void AddColumnHeader(ToggleColumnHeader newHeader, EventHandler customFilterHandler)
 		{
-			// The constructor creates the table, so only one cleared since is made again here.
+			// The constructor creates the table, so this only matters if the field is set to null.
 			if (customFilters == null)
 				customFilters = new Hashtable();
 			// Hashtable.Add throws if the same header is registered twice; a null handler is

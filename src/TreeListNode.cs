@@ -129,6 +129,15 @@ namespace FenraNo
 		{
 			get
 			{
+				Stack stack = new Stack();
+				this.GetStackToVirtualParent(stack);
+				// The root on top of the stack takes no part in the path; the ancestors below it
+				// and this node are joined by '\'.
+				stack.Pop();
+				string[] texts = new string[stack.Count];
+				for (int i = 0; i < texts.Length; i++)
+					texts[i] = ((TreeListNode)stack.Pop()).Text;
+				this.fullPath = String.Join("\\", texts);
 				return this.fullPath;
 			}
 		}

@@ -900,7 +900,9 @@ namespace FenraNo
 		protected bool GetPriorNode(ref TreeListNode node)
 		{
 			if (node == null)
+			{
 				return false;
+			}
 			TreeListNode	prior	= node.PreviousSibling() as TreeListNode;
 			if (prior != null)
 			{
@@ -913,7 +915,9 @@ namespace FenraNo
 			{
 				prior			= node.ParentNode() as TreeListNode;
 				if (prior == null || prior.IsRoot)
+				{
 					return false;
+				}
 			}
 			node		= prior;
 			return true;
@@ -944,7 +948,9 @@ namespace FenraNo
 				}
 			}
 			if (next == null)
+			{
 				return false;
+			}
 			node		= next;
 			return true;
 		} // GetNextNode.
@@ -1040,25 +1046,36 @@ namespace FenraNo
 			TreeListNode	node	= null;
 			int				top		= GetTopVisibleIndex();
 			if (virtualParent != null && columns.Count > 0)
+			{
 				virtualParent.GetNodeAt(top + 1, 0, ref node);
-			for (int totalRend = 0; node != null && totalRend <= GetBottomVisibleIndex() - top; )
+			}
+			int				totalRend	= 0;
+			while (node != null && totalRend <= GetBottomVisibleIndex() - top)
 			{
 				node.MouseDown		-= new MouseEventHandler(this.OnSubControlMouseDown);
 				node.MouseDown		+= new MouseEventHandler(this.OnSubControlMouseDown);
 				if (this.FilterNodeColumns != null)
+				{
 					this.FilterNodeColumns(node);
+				}
 				RenderNodeRows(node, g, r, ref totalRend);
 				for (int i = 0; i < node.SubItems.Count; i++)
+				{
 					placed.Add(node.SubItems[i].ItemControl);
+				}
 				totalRend++;
 				if (GetNextNode(ref node) == false)
+				{
 					break;
+				}
 			}
 
 			for (int i = this.Controls.Count - 1; i >= 0; i--)
 			{
 				if (placed.Contains(this.Controls[i]) == false)
+				{
 					this.Controls.RemoveAt(i);
+				}
 			}
 		} // RenderRows.
 
@@ -1498,7 +1515,8 @@ namespace FenraNo
 			{
 				if (node.SubItems.Count > 0)
 				{
-					for (int i = 0; i < this.columns.Count; i++)
+					// Sub item i is drawn in column i + 1, so the loop stops at the last column.
+					for (int i = 0; i < this.columns.Count - 1; i++)
 					{
 						int					colWidth;
 						if (columns[i].ScaleStyle == ColumnScaleStyle.Spring)

@@ -61,5 +61,25 @@ namespace FenraNo.Tests
 				Assert.Equal(new[] { "column 1", "menu 150" }, calls);
 			}
 		}
+
+		[Fact]
+		public void UpAndDownScrollTheSelectedRowIntoView()
+		{
+			ContainerListView view = List(40, new List<string>());
+			view.EnsureVisible = true;
+			using (Form form = Ui.Show(view, 320, 200))
+			{
+				VScrollBar bar = Ui.Get<VScrollBar>(view, "vScrollBar");
+				view.SelectedIndex = 9;
+				Assert.Equal(0, bar.Value);
+				// Ten whole rows show, so row 13 is the last of rows 4 to 13.
+				for (int i = 0; i < 4; i++)
+					Ui.Key(view, Keys.Down);
+				Assert.Equal(4 * 18, bar.Value);
+				for (int i = 0; i < 10; i++)
+					Ui.Key(view, Keys.Up);
+				Assert.Equal(3 * 18, bar.Value);
+			}
+		}
 	}
 }

@@ -57,5 +57,13 @@ namespace FenraNo.Tests
 			Assert.Equal(1, c.CompareTo(a));
 			Assert.Equal(0, c.CompareTo(c));
 		}
+
+		[Fact]
+		public void FullPathJoinsTheTextsBelowTheRoot()
+		{
+			SampleTree tree = Ui.Tree();
+			Assert.Equal("A\\A1\\A1a", Ui.Node(tree, "A1a").FullPath);
+			Assert.Equal("", tree.Root.FullPath);
+		}
 	}
 }

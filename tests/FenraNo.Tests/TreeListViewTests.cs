@@ -218,5 +218,40 @@ namespace FenraNo.Tests
 				Assert.Null(check.Parent);
 			}
 		}
+
+		[Fact]
+		public void NodeWithASubItemForEveryColumnDrawsTheOnesWithAColumn()
+		{
+			SampleTree tree = Ui.Tree();
+			TreeListNode d = tree.Add(tree.Root, "D", "one", "two", "three");
+			TreeListView view = Ui.View<TreeListView>(tree);
+			using (Form form = Ui.Show(view, 400, 300))
+			{
+				Assert.Equal(new[] { "A", "B", "C", "D" }, Drawn(view));
+				Bitmap shot = Ui.Paint(view);
+				Point row = Ui.At(view, d);
+				Assert.True(Ui.Inked(shot, new Rectangle(204, row.Y - 6, 90, 12), view.BackColor), "sub item in the last column");
+				Assert.False(Ui.Inked(shot, new Rectangle(304, row.Y - 9, 90, 18), view.BackColor));
+				Ui.Click(view, row);
+				Assert.Equal(new[] { "D" }, Selected(view));
+			}
+		}
+
+		[Fact]
+		public void ScrolledTreeDrawsFromTheTopVisibleRowAndUpEntersTheExpandedSibling()
+		{
+			SampleTree tree = Ui.Tree();
+			TreeListView view = Ui.View<TreeListView>(tree);
+			view.ExpandAll();
+			using (Form form = Ui.Show(view, 400, 20 + 18 * 6))
+			{
+				Ui.Get<VScrollBar>(view, "vScrollBar").Value = 3 * 18;
+				Assert.Equal(new[] { "A1b", "A2", "B", "B1", "B1a", "B1b" }, Drawn(view));
+
+				view.SelectedNode = Ui.Node(tree, "A2");
+				Ui.Key(view, Keys.Up);
+				Assert.Equal(new[] { "A1b" }, Selected(view));
+			}
+		}
 	}
 }
