@@ -510,7 +510,8 @@ namespace FenraNo
 				Brush b = SystemBrushes.WindowText;
 				if (selectedIndices.Contains(i))
 				{
-					g.FillRectangle(new SolidBrush(this.rowSelectColor), rowRect);
+					using (Brush selectBrush = new SolidBrush(this.rowSelectColor))
+						g.FillRectangle(selectBrush, rowRect);
 					b = SystemBrushes.HighlightText;
 				}
 				for (int c = 0; c < columns.Count && c <= item.SubItems.Count; c++)

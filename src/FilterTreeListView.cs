@@ -167,8 +167,8 @@ namespace FenraNo
 		public new void __dtor()
 		{
 			System.GC.SuppressFinalize(this); // make sure Finalize won't be called
-			// Passing false skips the disposing branch, so only the unmanaged cleanup path runs.
-			Dispose(false);
+			// With Finalize suppressed this call is the cleanup, so the managed resources go too.
+			Dispose(true);
 		}
 		#endregion
 }

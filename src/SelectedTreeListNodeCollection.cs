@@ -43,8 +43,8 @@ namespace FenraNo
 			System.Threading.Monitor.Enter(List.SyncRoot);
 			try 
 			{				
-				// If an item throws, the loop stops at that item. Items before it stay in the list
-				// with their Index set.
+				// If an item throws, the loop stops at that item and the exception reaches the
+				// caller. Items before it stay in the list with their Index set.
 				for (int i=0; i < items.Length; ++i) 
 				{
 					items[i].Index = List.Add(items[i]);
@@ -52,6 +52,7 @@ namespace FenraNo
 			}
 			catch (Exception) 
 			{
+				throw;
 			}
 			finally 
 			{

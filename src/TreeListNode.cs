@@ -379,7 +379,7 @@ namespace FenraNo
 			// First check to see if this nodes starting point is above our scroll window
 			// Then check to see if this nodes last row is below our window
 			return firstVisibleYPixel > yOffset && 
-				(((this.VisibleNodeCount + 1) * rowHeight) + yOffset <= firstVisibleYPixel);
+				(((this.VisibleNodeCount + 1) * rowHeight) + yOffset > firstVisibleYPixel);
 		}
 
 		public bool GetNodeAt(int row, int prior, ref TreeListNode node)

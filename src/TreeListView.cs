@@ -83,15 +83,16 @@ namespace FenraNo
 
 		/// <summary>
 		/// Only expanded children are descended, so selected nodes under a collapsed parent are not
-		/// returned. node must not be null. FirstChild/NextChild keep a cursor on each node, and
-		/// the recursion uses the child's own cursor.
+		/// returned. A null node, as before a root is set, gives an empty collection.
+		/// FirstChild/NextChild keep a cursor on each node, and the recursion uses the child's own
+		/// cursor.
 		/// </summary>
 		public SelectedTreeListNodeCollection GetSelectedNodes( TreeListNode node )
 		{
 			SelectedTreeListNodeCollection		nodes	= 
 				new SelectedTreeListNodeCollection();
 
-			if (node.ChildrenCount == 0)
+			if (node == null || node.ChildrenCount == 0)
 				return nodes;
 			TreeListNode	child	=
 				node.FirstChild() as TreeListNode;
@@ -1202,6 +1203,7 @@ namespace FenraNo
 					RenderChildLines(node, g, linePen, r, leftBuf, expandBuf, headerBuf, level, 
 						siblingIndex, parentRow, levelAbove, ref totalRend);
 				} // show root lines.
+				linePen.Dispose();
 
 				RenderPlusAndMinusLines(node, g, r, expandBuf, leftBuf, iconBuf, headerBuf, 
 					ref totalRend);
@@ -1220,9 +1222,12 @@ namespace FenraNo
 					}
 					else
 					{
-						g.DrawString(nodeText, this.Font, new SolidBrush(node.ForeColor), 
-							r.Left + (yOffset - hScrollBar.Value) + 4, 
-							expandBuf / 4 + (rowHeight * totalRend + headerBuf + r.Top));
+						using (Brush foreBrush = new SolidBrush(node.ForeColor))
+						{
+							g.DrawString(nodeText, this.Font, foreBrush, 
+								r.Left + (yOffset - hScrollBar.Value) + 4, 
+								expandBuf / 4 + (rowHeight * totalRend + headerBuf + r.Top));
+						}
 					}
 				}
 
@@ -1292,20 +1297,22 @@ namespace FenraNo
 			// first column.
 			if (	node.BackColor != this.BackColor)
 			{
+				Brush		backBrush	= new SolidBrush(node.BackColor);
 				if (node.UseItemStyleForSubItems)
 				{
-					g.FillRectangle(new SolidBrush(node.BackColor), 
+					g.FillRectangle(backBrush, 
 						r.Left + (ib + lb + eb - hScrollBar.Value) + 4, 
 						hb + r.Top + rowHeight * totalRend + 2, 
 						-4 - ib - lb - eb + allColsWidth, rowHeight);
 				}
 				else
 				{
-					g.FillRectangle(new SolidBrush(node.BackColor), 
+					g.FillRectangle(backBrush, 
 						r.Left + (ib + lb + eb - hScrollBar.Value) + 4, 
 						hb + r.Top + rowHeight * totalRend + 2, 
 						colWidth - ib - lb - eb - 4, rowHeight);
 				}
+				backBrush.Dispose();
 			}
 		} // RenderPerItemBackground.
 
@@ -1313,7 +1320,10 @@ namespace FenraNo
 		{
 			if (node.Selected && isFocused)
 			{
-				g.FillRectangle(new SolidBrush(this.rowSelectColor), r);
+				using (Brush selectBrush = new SolidBrush(this.rowSelectColor))
+				{
+					g.FillRectangle(selectBrush, r);
+				}
 			}
 			else if (node.Selected && isFocused == false && hideSelection == false)
 			{
@@ -1327,7 +1337,10 @@ namespace FenraNo
 			else if (	node.Selected && isFocused == false && 
 				hideSelection == true && this.fullHighlightOnHideSelection == true)
 			{
-				g.FillRectangle(new SolidBrush(this.rowSelectColor), r);
+				using (Brush selectBrush = new SolidBrush(this.rowSelectColor))
+				{
+					g.FillRectangle(selectBrush, r);
+				}
 			}
 
 			// A focus rectangle is drawn on the focused node when the control has focus in
@@ -1620,6 +1633,11 @@ namespace FenraNo
 										hScrollBar.Value, 
 										hb + r.Top + rowHeight * totalRend + 4);
 								}
+							}
+							// Only the brush made for this sub item is disposed, not the system one.
+							if (node.UseItemStyleForSubItems)
+							{
+								b.Dispose();
 							}
 						}
 						// Stops after the node's last sub item. Columns beyond it stay empty.

@@ -62,6 +62,19 @@ namespace FenraNo.Tests
 		}
 
 		[Fact]
+		public void ColumnsAddedWithoutAddColumnHeaderHaveTheFilterItemOff()
+		{
+			FilterTreeListView tree = new FilterTreeListView();
+			Ui.Tree().Attach(tree);
+			foreach (ContainerListView view in new ContainerListView[] { tree, new FilterListView() })
+			{
+				view.Columns.Add(new ToggleColumnHeader { Text = "Name", Width = 100 });
+				using (Form form = Ui.Show(view, 400, 200))
+					Assert.Equal("False False", Menu(view, 50));
+			}
+		}
+
+		[Fact]
 		public void ListHeaderMenuKeepsColumnsThatRefuseSortingUnsorted()
 		{
 			List<string> calls = new List<string>();

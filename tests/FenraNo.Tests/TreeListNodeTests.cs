@@ -46,6 +46,10 @@ namespace FenraNo.Tests
 			Assert.Same(Ui.Node(tree, "B"), found);
 			Assert.False(tree.Root.GetNodeAt(6, 0, ref found));
 			Assert.Null(found);
+			// A's rows A, A1, A2 lie one row below its offset, as GetNodeAt counts them.
+			TreeListNode a = Ui.Node(tree, "A");
+			Assert.True(a.IsNodeAt(3 * 18, 0, 18));
+			Assert.False(a.IsNodeAt(4 * 18, 0, 18));
 		}
 
 		[Fact]
