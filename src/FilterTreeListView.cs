@@ -83,7 +83,7 @@ namespace FenraNo
 				int columnWidth = Columns[columnCount].Width;
 				// Both bounds are strict, so a click exactly on a column boundary matches no
 				// column here.
-				if( ( (ScrollBar)hScrollBar ).Value + e.X > x && ( (ScrollBar)hScrollBar ).Value + e.X < columnWidth + x )
+				if( hScrollBar.Value + e.X > x && hScrollBar.Value + e.X < columnWidth + x )
 					break;
 				x += columnWidth;
 			}
@@ -100,15 +100,15 @@ namespace FenraNo
 				// disable the menu item if the clicked column has
 				// no filter function defined
 				if (customFilters[columnWithFocus] == null)
-					((Menu)headerMenu).MenuItems[customFilterMenuItem.Index].Enabled = false;
+					headerMenu.MenuItems[customFilterMenuItem.Index].Enabled = false;
 				else
-					((Menu)headerMenu).MenuItems[customFilterMenuItem.Index].Enabled = true;
+					headerMenu.MenuItems[customFilterMenuItem.Index].Enabled = true;
 
 				// disable the sort menu item if no compare function is given
 				if (ColumnSortEventHandler != null)
-					((Menu)headerMenu).MenuItems[sortMenuItem.Index].Enabled = true;
+					headerMenu.MenuItems[sortMenuItem.Index].Enabled = true;
 				else
-					((Menu)headerMenu).MenuItems[sortMenuItem.Index].Enabled = false;
+					headerMenu.MenuItems[sortMenuItem.Index].Enabled = false;
 
 				// show the menu
 				Point menuPos = new Point(e.X, 10);

@@ -119,7 +119,7 @@ namespace FenraNo
 			get
 			{
 				if (this.GetChildNodeCount != null)
-					return (int) this.GetChildNodeCount(this);
+					return this.GetChildNodeCount(this);
 				else
 					return 0;
 			}
@@ -146,8 +146,7 @@ namespace FenraNo
 		{
 			get
 			{
-				Color c = backColor;
-				return c;
+				return backColor;
 			}
 			set
 			{
@@ -171,8 +170,7 @@ namespace FenraNo
 		{
 			get
 			{
-				Color c = foreColor;
-				return c;
+				return foreColor;
 			}
 			set
 			{
@@ -288,7 +286,7 @@ namespace FenraNo
 			get
 			{
 				if (this.GetChildNodeCount != null)
-					return (int) this.GetChildNodeCount(this);
+					return this.GetChildNodeCount(this);
 				else
 					return 0;
 			}
@@ -299,7 +297,7 @@ namespace FenraNo
 			get
 			{
 				if (this.GetVisibleNodeCount != null)
-					return (int) this.GetVisibleNodeCount(this);
+					return this.GetVisibleNodeCount(this);
 				else
 					return 0;
 			}
@@ -428,7 +426,7 @@ namespace FenraNo
 						else
 						{
 							// Not in this child, so keep track of the rows count
-							prior = (int) childNode.VisibleNodeCount + prior;
+							prior = childNode.VisibleNodeCount + prior;
 						}
 					}
 				}
@@ -614,7 +612,7 @@ namespace FenraNo
 		protected void OnSubItemsChanged(object sender, ItemsChangedEventArgs e) 
 		{
 			// Wire up the MouseDown
-			FenraNo.ContainerListViewSubItem si = ((FenraNo.ContainerListViewSubItem) this.subItems[e.IndexChanged]);
+			FenraNo.ContainerListViewSubItem si = this.subItems[e.IndexChanged];
 			// Each added sub-item's MouseDown is routed through this node.
 			si.MouseDown += new MouseEventHandler(this.OnSubItemMouseDown);
 		}

@@ -397,8 +397,7 @@ namespace FenraNo
 				node.Toggle();
 			}
 
-			Rectangle	r		= this.ClientRectangle;
-			this.Invalidate(r);
+			this.Invalidate(this.ClientRectangle);
 		}
 
 		protected virtual void OnNodesChanged(object sender, EventArgs e)
@@ -455,11 +454,11 @@ namespace FenraNo
 				}
 				try
 				{
-					int topVis	= (int)GetTopVisibleIndex();
+					int topVis	= GetTopVisibleIndex();
 					scrollAmount			= topVis;
 					// The bottom bound is pulled up by three rows, so scrolling starts before the
 					// node reaches the last visible row.
-					int	bottomVis	= (int)GetBottomVisibleIndex() - 3;
+					int	bottomVis	= GetBottomVisibleIndex() - 3;
 					if (rowNum <= topVis)
 					{
 						// Above the top, the node lands one row below the new top.
@@ -477,7 +476,7 @@ namespace FenraNo
 						return;
 					}
 					// The scroll bar works in pixels, so the row count is multiplied by rowHeight.
-					vScrollBar.Value	= (int)rowHeight * scrollAmount;
+					vScrollBar.Value	= rowHeight * scrollAmount;
 				}
 				catch (System.ArgumentException)
 				{
@@ -1665,7 +1664,7 @@ namespace FenraNo
 			if (firstPosStack.Count > 1)
 			{
 				while (	secondPosStack.Count > 1 &&
-						(TreeListNode)firstPosStack.Peek() == (TreeListNode)secondPosStack.Peek())
+						firstPosStack.Peek() == secondPosStack.Peek())
 				{
 					firstPosStack.Pop();
 					secondPosStack.Pop();
