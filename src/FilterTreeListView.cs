@@ -73,14 +73,14 @@ namespace FenraNo
 		protected void OnHeaderMenuEvent(object sender, MouseEventArgs e)
 		{
 			// figure out which column we right-clicked on
-			int columnCount;
+			int columnIndex;
 			// Running left edge of the current column in scrolled coordinates; adding the
 			// scrollbar value to e.X maps the click onto it.
 			int x = 0;
 
-			for(columnCount = 0; columnCount < Columns.Count; columnCount++)
+			for(columnIndex = 0; columnIndex < Columns.Count; columnIndex++)
 			{
-				int columnWidth = Columns[columnCount].Width;
+				int columnWidth = Columns[columnIndex].Width;
 				// Both bounds are strict, so a click exactly on a column boundary matches no
 				// column here.
 				if( hScrollBar.Value + e.X > x && hScrollBar.Value + e.X < columnWidth + x )
@@ -91,10 +91,10 @@ namespace FenraNo
 			// this may not be true, if the header is taller than
 			// the list and there's as much whitespace on the right
 			// side of the headers as there are headers.
-			if( columnCount < Columns.Count )
+			if( columnIndex < Columns.Count )
 			{
 				// we've found the guy! :D
-				columnWithFocus = Columns[columnCount];
+				columnWithFocus = Columns[columnIndex];
 
 				// modify the menu items, if we need to
 				// disable the menu item if the clicked column has

@@ -1094,17 +1094,17 @@ namespace FenraNo
 				int			expandBuf;
 				int			leftBuf;
 				int			headerBuf;
-				int			yOffset;
-				int			levelAbove;
+				int			xOffset;
+				int			priorSiblingRows;
 				int			level;
 
 				// **** for lines on root ****
-				levelAbove		= 0;
-				int	parentRow	= 0;
+				priorSiblingRows		= 0;
+				int	parentChildCount	= 0;
 				int	siblingIndex	= -1;
 				// Sibling and parent data are gathered before the visibility check because the
-				// root and child lines need them. levelAbove is the number of visible nodes under
-				// the previous sibling.
+				// root and child lines need them. priorSiblingRows is the number of visible nodes
+				// under the previous sibling.
 				if (showRootLines)
 				{
 					TreeListNode	parent
@@ -1113,7 +1113,7 @@ namespace FenraNo
 						= node.PreviousSibling() as TreeListNode;
 					if (parent != null)
 					{
-						parentRow		= parent.ChildrenCount;
+						parentChildCount		= parent.ChildrenCount;
 						if (parent.GetNodeIndex != null)
 						{
 							siblingIndex	= parent.GetNodeIndex(parent, node);
@@ -1121,7 +1121,7 @@ namespace FenraNo
 					}
 					if (sibling != null && sibling.GetVisibleNodeCount != null)
 					{
-						levelAbove		= sibling.GetVisibleNodeCount(sibling);
+						priorSiblingRows		= sibling.GetVisibleNodeCount(sibling);
 					}
 				} // show root lines.
 
@@ -1155,9 +1155,9 @@ namespace FenraNo
 
 				if (showRootLines || showPlusMinus)
 				{
-					// yOffset is a horizontal offset. With root lines and plus/minus on, expandBuf
-					// is 20. At indent 16, level 2 and an icon, 20 + 18 + 32 gives 70, and the
-					// text starts at r.Left + 70 - scroll + 4.
+					// xOffset is the text's offset from the left. With root lines and plus/minus
+					// on, expandBuf is 20. At indent 16, level 2 and an icon, 20 + 18 + 32 gives
+					// 70, and the text starts at r.Left + 70 - scroll + 4.
 					expandBuf			= expandBuf + 10;
 				}
 
@@ -1165,9 +1165,9 @@ namespace FenraNo
 				iconBuf			= GetIconBufferForRowRender(node, g, r, ref totalRend, 
 									leftBuf, expandBuf, headerBuf);
 
-				yOffset			= expandBuf + (iconBuf + leftBuf);
+				xOffset			= expandBuf + (iconBuf + leftBuf);
 
-				Rectangle			nodeRect	= new Rectangle(r.Left + (yOffset - hScrollBar.Value) + 4, 
+				Rectangle			nodeRect	= new Rectangle(r.Left + (xOffset - hScrollBar.Value) + 4, 
 											headerBuf + r.Top + rowHeight * totalRend + 2, 
 											-4 - iconBuf - leftBuf - expandBuf + allColsWidth, 
 											rowHeight);
@@ -1198,9 +1198,9 @@ namespace FenraNo
 				if (showRootLines)
 				{
 					RenderRootLines(node, g, linePen, r, expandBuf, headerBuf, level, 
-						siblingIndex, parentRow, levelAbove, ref totalRend);
+						siblingIndex, parentChildCount, priorSiblingRows, ref totalRend);
 					RenderChildLines(node, g, linePen, r, leftBuf, expandBuf, headerBuf, level, 
-						siblingIndex, parentRow, levelAbove, ref totalRend);
+						siblingIndex, parentChildCount, priorSiblingRows, ref totalRend);
 				} // show root lines.
 				linePen.Dispose();
 
@@ -1212,11 +1212,11 @@ namespace FenraNo
 				if (firstColWidth - hScrollBar.Value + r.Left > r.Left)
 				{
 					string		nodeText	= 
-						TruncatedString(node.Text, columns[0].Width, yOffset + 6, g);
+						TruncatedString(node.Text, columns[0].Width, xOffset + 6, g);
 					if (node.Selected && (isFocused || fullHighlightOnHideSelection))
 					{
 						g.DrawString(nodeText, this.Font, SystemBrushes.HighlightText, 
-							r.Left + (yOffset - hScrollBar.Value) + 4, 
+							r.Left + (xOffset - hScrollBar.Value) + 4, 
 							expandBuf / 4 + (rowHeight * totalRend + headerBuf + r.Top));
 					}
 					else
@@ -1224,7 +1224,7 @@ namespace FenraNo
 						using (Brush foreBrush = new SolidBrush(node.ForeColor))
 						{
 							g.DrawString(nodeText, this.Font, foreBrush, 
-								r.Left + (yOffset - hScrollBar.Value) + 4, 
+								r.Left + (xOffset - hScrollBar.Value) + 4, 
 								expandBuf / 4 + (rowHeight * totalRend + headerBuf + r.Top));
 						}
 					}
